@@ -1,0 +1,8 @@
+namespace Units
+{
+    public struct Pressure
+    {
+        public double Millibar { get; }
+        public Pressure(double mbar) { Millibar = mbar; }
+    }
+}
