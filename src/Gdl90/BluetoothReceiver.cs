@@ -110,6 +110,13 @@ namespace Gdl90
                 OnError(new ErrorEventArgs(ex));
             }
         }
+        public override void Close()
+        {
+            if (rxCharacteristic != null)
+                rxCharacteristic.ValueChanged -= onBlueToothCharacteristicNotifyValueChanged;
+            btDevice?.Dispose();
+            btDevice = null;
+        }
         public override void Write(byte[] data)
         {
             if (Active && txCharacteristic.CharacteristicProperties.HasFlag(GattCharacteristicProperties.Write))

@@ -5,6 +5,13 @@ using System.Text;
 namespace Gdl90.Bitfields
 {
     /// <summary>
+    /// Marks a struct or class whose properties carry BitFieldInfoAttribute.
+    /// </summary>
+    public interface IBitField
+    {
+    }
+
+    /// <summary>
     /// Defines an attribute for a bitfield struct which specifies the total
     /// number of bits this bitfield contains.
     /// </summary>
