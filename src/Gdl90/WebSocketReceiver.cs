@@ -33,7 +33,7 @@ namespace Gdl90
                     else
                         System.Threading.Thread.Sleep(1000);
             }
-            catch (SocketException)
+            catch (WebSocketException)
             {
                 OnConnect(new ConnectEventArgs(false));
                 return;
