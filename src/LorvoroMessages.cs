@@ -53,7 +53,7 @@ namespace Gdl90.LorvoRo
         public uint localNodeId;
 
         public uint remoteNodeId;
-        public LORVORO_STATS lorvoroStats;
+        public LORVORO_STATS lorvoroStats = new LORVORO_STATS();
     }
 
     public class AdvancedConfigRequestMessage : Message

@@ -48,14 +48,14 @@ namespace Gdl90.Mode5
                 payload.Add(data);
 
                 // Antenna Offset, Aircraft Length/Width
-                data = 0;
+                data = (Byte)((configData.testMode & 3) << 6);
                 data |= (Byte)(configData.uatInCapability ? (1 << 5) : 0);
                 data |= (Byte)(configData.es1090InCapability ? (1 << 4) : 0);
                 data |= (Byte)((configData.aircraftLengthWidth) & 0x0F);
                 payload.Add(data);
 
                 // Test-Mode, GPS Antenna Offset
-                data = configData.testMode;
+                data = 0;
                 data |= (Byte)((configData.gpsLatOffset & 7) << 5);
                 data |= (Byte)((configData.gpsLonOffset & 0x1f));
                 payload.Add(data);
@@ -172,7 +172,7 @@ namespace Gdl90.Mode5
                         ++index;
 
                         // GPS Antenna Offset
-                        configData.gpsLonOffset = (Byte)(value[index] & 0x0F);
+                        configData.gpsLonOffset = (Byte)(value[index] & 0x1F);
                         configData.gpsLatOffset = (Byte)(value[index] >> 5 & 7);
                         ++index;
 

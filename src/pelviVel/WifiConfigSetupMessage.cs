@@ -25,6 +25,7 @@ namespace Gdl90.pelviVel
         public WifiConfigSetupMessage() {
             MessageSubtype = Subtype.WiFiConfigSetup;
             Version = MessageVersion;
+            Invalidate();
         }
 
         private void Invalidate()
@@ -46,16 +47,14 @@ namespace Gdl90.pelviVel
                 if (this.Ssid?.Length > 32)
                     throw new InsufficientMemoryException("Maximum SSID length of 32 characters.");
                 if (this.Ssid != null) {
-                    this.Ssid = this.Ssid.PadRight(33, '\0');
-                    bytes.AddRange(Encoding.ASCII.GetBytes(Ssid).SubArray(0, 33));
+                    bytes.AddRange(Encoding.ASCII.GetBytes(this.Ssid.PadRight(33, '\0')));
                 }
                 else
                     bytes.AddRange(Enumerable.Repeat((byte)0xff, 33));
                 if (this.Passphrase?.Length > 63)
                     throw new InsufficientMemoryException("Maximum passphrase length of 63 characters.");
                 if (this.Passphrase != null) {
-                    this.Passphrase = this.Passphrase.PadRight(64, '\0');
-                    bytes.AddRange(Encoding.ASCII.GetBytes(Passphrase).SubArray(0, 64));
+                    bytes.AddRange(Encoding.ASCII.GetBytes(this.Passphrase.PadRight(64, '\0')));
                 }
                 else
                     bytes.AddRange(Enumerable.Repeat((byte)0xff, 64));

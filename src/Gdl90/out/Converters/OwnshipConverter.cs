@@ -43,7 +43,7 @@ namespace Gdl90.Converters
                 Heading = Angle.FromDegrees(ownship.Heading * 360.0 / 256.0);
             }
             
-            if (ownship.VerticalVelocity != 0x800)
+            if (ownship.VerticalVelocity != -0x800)     // 0x800 as the report decodes it, a signed 12-bit value
             {
                 VerticalVelocity = Speed.FromFeetPerMinute(ownship.VerticalVelocity * 64.0);
             }
