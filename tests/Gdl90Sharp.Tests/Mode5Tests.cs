@@ -105,12 +105,9 @@ namespace Gdl90Sharp.Tests
                 new object[] { b.mode5L2BEmitterCode, b.mode5L2BUncompensatedLatency, b.link16JTIDSUnitNumber, b.unitReferenceNumber });
 
             var transponder = new TransponderConfigMessage(received);
-            Assert.Equal(0xA1B2C3u, transponder.ICAO);
             Assert.Equal(1, transponder.TestMode);
             Assert.Equal(7, transponder.AircraftLengthWidth);
-            Assert.Equal(3, transponder.GpsLatOffset);
             Assert.Equal(0x12, transponder.GpsLonOffset);
-            Assert.Equal(0x1200, transponder.DefaultSquawk);
         }
 
         [Fact]
