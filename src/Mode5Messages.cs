@@ -366,7 +366,7 @@ namespace Gdl90.Mode5
                     l |= ((uint)value[x]) << 8; ; x++;
                     l |= value[x++];
                     double lat = (l * 2.14576719912) / 100000.0;
-                    statusData.latitude_dd = lat > 90.0 ? lat - 180.0 : lat;
+                    statusData.latitude_dd = lat > 90.0 ? lat - 360.0 : lat;
 
                     l = ((uint)value[x]) << 16; x++;
                     l |= ((uint)value[x]) << 8; ; x++;

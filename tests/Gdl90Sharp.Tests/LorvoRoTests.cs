@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Gdl90.LorvoRo;
 using Xunit;
@@ -146,6 +147,14 @@ namespace Gdl90Sharp.Tests
             Assert.Equal(Message.SubType.REQUEST_CONFIG, envelope.getEnvelopedSubType());
             Assert.Equal(Message.LorvoRoNodeType.LORVORO_NODE_SVC_LYR, envelope.getSourceNode());
             Assert.Equal(new byte[] { 0x02 }, envelope.innerMessagePayload);
+
+            // Any message, enveloped for another node: id and payload, without the CRC
+            var userData = new UserDataMessage(new List<byte> { 0xAA, 0xBB }, 0);
+            var sent = new EnvelopeMessage(userData, Message.LorvoRoNodeType.LORVORO_NODE_SVC_LYR, Message.LorvoRoNodeType.LORVORO_NODE_REMOTE);
+            envelope = new EnvelopeMessage(SendLorvoRo(sent));
+            Assert.Equal(sent.length, envelope.length);
+            Assert.Equal(10, envelope.length);
+            Assert.Equal(new byte[] { 0xAA, 0xBB }, new UserDataMessage(new Message(envelope.innerMessagePayload.ToList())).userData);
         }
 
         [Fact]

@@ -55,6 +55,12 @@ namespace Gdl90Sharp.Tests
             Assert.Equal(tail, status.gpsTimeValid);
             Assert.Equal(tail ? 0x4B3C2D1Eu : 0u, status.gpsTime_s);
             Assert.Equal(tail ? 1524000 : 0, status.altitude_mm);
+
+            // South and west: latitude and longitude are read back negative
+            Array.Copy(new byte[] { 0xE7, 0x64, 0x97, 0xD6, 0x7B, 0xF4 }, 0, payload, 2, 6);
+            status = new Mode5StatusMessage(new Gdl90.Mode5.Message(Receive(Message.Id.Mode5_Transponder_Status, payload))).statusData;
+            Assert.Equal(-34.6037, status.latitude_dd, 4);
+            Assert.Equal(-58.3816, status.longitude_dd, 4);
         }
 
         [Fact]

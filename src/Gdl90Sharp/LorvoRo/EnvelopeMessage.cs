@@ -28,7 +28,7 @@ namespace Gdl90.LorvoRo
             byte[] temp = msg.ToArray();
             length = (byte)(msg.Payload.Length + 1);
             envelopedMessage = new byte[(msg.Payload.Length + 1)];
-            envelopedMessage = temp;
+            Array.Copy(temp, envelopedMessage, envelopedMessage.Length);
         }
 
         public EnvelopeMessage(Message message) : base(message) { messageFormatVersion = 1; }
