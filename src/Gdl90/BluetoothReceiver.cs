@@ -81,6 +81,11 @@ namespace Gdl90
                         return;
                     }
                 }
+                else
+                {
+                    OnConnect(new ConnectEventArgs(false));     // No receive characteristic to be notified by
+                    return;
+                }
             }
             catch (Exception)
             {
@@ -88,7 +93,7 @@ namespace Gdl90
                 return;
             }
 
-            OnConnect(new ConnectEventArgs(true));
+            OnConnect(new ConnectEventArgs(Active));
         }
         void onBlueToothCharacteristicNotifyValueChanged(GattCharacteristic sender, GattValueChangedEventArgs args)
         {

@@ -24,6 +24,7 @@ namespace Gdl90
             if (webSocket?.State == WebSocketState.Open)
                 throw new InvalidOperationException("Receiver already connected.");
             webSocket = new ClientWebSocket();
+            cancelSource = new CancellationTokenSource();   // A new token, as Close cancels the last one
             try
             {
                 await webSocket.ConnectAsync(uri, cancelSource.Token);
@@ -33,7 +34,7 @@ namespace Gdl90
                     else
                         System.Threading.Thread.Sleep(1000);
             }
-            catch (WebSocketException)
+            catch (Exception e) when (e is WebSocketException || e is OperationCanceledException)     // Failed, or closed while connecting
             {
                 OnConnect(new ConnectEventArgs(false));
                 return;
@@ -45,14 +46,28 @@ namespace Gdl90
         {
             cancelSource?.Cancel();
         }
-        public override void Write(byte[] data)
+        public override async void Write(byte[] data)
         {
-            if (Connected)
-                webSocket.SendAsync(new ArraySegment<byte>(data), WebSocketMessageType.Binary, true, cancelSource.Token);
+            if (!Connected)
+                return;
+            await sendLock.WaitAsync();     // One send at a time, in the order written
+            try
+            {
+                await webSocket.SendAsync(new ArraySegment<byte>(data), WebSocketMessageType.Binary, true, cancelSource.Token);
+            }
+            catch (Exception e)
+            {
+                OnError(new ErrorEventArgs(e));
+            }
+            finally
+            {
+                sendLock.Release();
+            }
         }
         async void WebSocketReceiveAsync(CancellationToken token)
         {
             List<byte> rxBuffer = new List<byte>();
+            ClientWebSocket socket = webSocket;     // This loop's socket: after Close, ConnectAsync makes a new one
             token.Register(() => webSocket?.Abort());
             try
             {
@@ -64,6 +79,8 @@ namespace Gdl90
                         byte[] buf = new byte[64];
                         ArraySegment<byte> buffer = new ArraySegment<byte>(buf);
                         result = await webSocket.ReceiveAsync(buffer, token);
+                        if (result.MessageType == WebSocketMessageType.Close)
+                            throw new System.IO.IOException("Connection closed by the remote end.");
                         byte[] data = new byte[result.Count];
                         Array.Copy(buffer.Array, buffer.Offset, data, 0, result.Count);
                         rxBuffer.AddRange(data);
@@ -71,7 +88,7 @@ namespace Gdl90
                     catch (System.IO.IOException)
                     {
                         OnConnect(new ConnectEventArgs(false));
-                        continue;
+                        break;
                     }
                     DateTime messageRxTime = DateTime.UtcNow;
                     foreach (Message message in Frame.ProcessBuffer(rxBuffer))
@@ -82,11 +99,12 @@ namespace Gdl90
             {
                 OnError(new ErrorEventArgs(ex));
             }
-            webSocket?.Abort();
+            socket?.Abort();
         }
         private readonly string debugCategory = "GDL90WebSocketRx";
         private ClientWebSocket webSocket;
         private CancellationTokenSource cancelSource;
+        private SemaphoreSlim sendLock = new SemaphoreSlim(1, 1);
         private Uri uri;
         private bool debugEnable;
     }

@@ -195,6 +195,17 @@ namespace Gdl90Sharp.Tests
                 stream.ReadTimeout = Timeout;
                 stream.ReadExactly(got);
                 Assert.Equal(sent, got);
+
+                // Closed, it connects again; then the device closes the connection
+                receiver.Close();
+                receiver.ConnectAsync();
+                device.Dispose();
+                device = await listener.AcceptTcpClientAsync().WaitAsync(TimeSpan.FromMilliseconds(Timeout));
+                Assert.True(events.Connected());
+                device.GetStream().Write(b, 0, b.Length);
+                Assert.Equal(second.ToArray(), events.Next().ToArray());
+                device.Dispose();
+                Assert.False(events.Connected());
             }
             finally
             {
@@ -277,12 +288,43 @@ namespace Gdl90Sharp.Tests
                 byte[] got = new byte[64];
                 var result = await device.ReceiveAsync(new ArraySegment<byte>(got), cancel.Token);
                 Assert.Equal(sent, got.Take(result.Count));
+
+                // Closed, it connects again; then the device closes the connection
+                receiver.Close();
+                context = listener.GetContextAsync();
+                receiver.ConnectAsync();
+                device.Dispose();
+                device = (await (await context.WaitAsync(cancel.Token)).AcceptWebSocketAsync(null)).WebSocket;
+                Assert.True(events.Connected());
+                await device.SendAsync(Frame.FrameMessage(first), WebSocketMessageType.Binary, true, cancel.Token);
+                Assert.Equal(first.ToArray(), events.Next().ToArray());
+                await device.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, null, cancel.Token);
+                Assert.False(events.Connected());
             }
             finally
             {
                 receiver.Close();
                 device?.Dispose();
                 listener.Close();
+            }
+        }
+
+        [Fact]
+        public void WebSocketReceiverClosedWhileConnectingSaysFalse()
+        {
+            var silent = new TcpListener(IPAddress.Loopback, 0);     // takes the connection, never answers the upgrade
+            silent.Start();
+            var receiver = new WebSocketReceiver($"ws://127.0.0.1:{((IPEndPoint)silent.LocalEndpoint).Port}/");
+            var events = new Events(receiver);
+            try
+            {
+                receiver.ConnectAsync();
+                receiver.Close();
+                Assert.False(events.Connected());
+            }
+            finally
+            {
+                silent.Stop();
             }
         }
 

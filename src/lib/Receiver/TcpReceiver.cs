@@ -11,6 +11,7 @@ namespace Gdl90
     {
         TcpClient tcpClient;
         CancellationTokenSource cancelSource;
+        SemaphoreSlim sendLock = new SemaphoreSlim(1, 1);
         bool debugEnable;
         public string Hostname { get; private set; }
         public int Port { get; private set; }
@@ -45,6 +46,7 @@ namespace Gdl90
             if (tcpClient?.Connected ?? false)
                 throw new InvalidOperationException("Receiver already connected.");
             tcpClient = new TcpClient();
+            cancelSource = new CancellationTokenSource();   // A new token, as Close cancels the last one
             try
             {
                 await tcpClient?.ConnectAsync(Hostname, Port);
@@ -63,16 +65,30 @@ namespace Gdl90
             cancelSource?.Cancel();
         }
 
-        public override void Write(byte[] data)
+        public override async void Write(byte[] data)
         {
-            if (tcpClient?.Connected ?? false)
-                tcpClient?.GetStream().WriteAsync(data, 0, data.Length);
+            if (!(tcpClient?.Connected ?? false))
+                return;
+            await sendLock.WaitAsync();     // One write at a time, in the order written
+            try
+            {
+                await tcpClient.GetStream().WriteAsync(data, 0, data.Length);
+            }
+            catch (Exception e)
+            {
+                OnError(new ErrorEventArgs(e));
+            }
+            finally
+            {
+                sendLock.Release();
+            }
         }
 
         async void TcpReceiveAsync(CancellationToken token)
         {
             List<byte> rxBuffer = new List<byte>();
             var buffer = new byte[64];
+            TcpClient client = tcpClient;       // This loop's client: after Close, ConnectAsync makes a new one
 
             token.Register(() => tcpClient?.Close());       // Closes tcpClient on cancel, interrupting read callback
 
@@ -84,12 +100,14 @@ namespace Gdl90
                     try
                     {
                         c = await tcpClient.GetStream().ReadAsync(buffer, 0, 64, token);
+                        if (c == 0)
+                            throw new IOException("Connection closed by the remote end.");
                         rxBuffer.AddRange(buffer.SubArray(0, c));       // Receive buffer is bigger than c.
                     }
                     catch (IOException)
                     {
                         OnConnect(new ConnectEventArgs(false));
-                        continue;
+                        break;
                     }
 
                     var now = DateTime.UtcNow;
@@ -102,7 +120,7 @@ namespace Gdl90
             {
                 OnError(new ErrorEventArgs(e));
             }
-            tcpClient?.Close();
+            client?.Close();
         }
     }
 }
