@@ -38,6 +38,11 @@ namespace Gdl90
                 MessageId = (Id)data[0];
                 Payload = data.SubArray(1,(data.Length - 1));
             }
+            else
+            {
+                MessageId = (Id)data[0];
+                Payload = data.SubArray(1, data.Length - 3);    // Leaves out the CRC
+            }
         }
 
         public override byte[] Payload

@@ -378,7 +378,7 @@ namespace Gdl90.Mode5
                     l |= ((uint)value[x]) << 8; ; x++;
                     l |= ((uint)value[x]) << 16; ; x++;
                     l |= ((uint)value[x]) << 24; x++;
-                    statusData.modeCAltitudeValid = l != 0xFFF00000 ? true : false;
+                    statusData.modeCAltitudeValid = (l & 0xFFF00000) != 0xFFF00000 ? true : false;
                     statusData.modeCAltitude_ft = ((int)(l >> 20)) * 25 - 1000;
                     statusData.horizontalVeloctiy_kn = (l >> 8) & 0xFFF;
                     statusData.groundTrackHeading_deg = (l & 0xFF) * (360.0 / 256.0);
@@ -487,6 +487,10 @@ namespace Gdl90.Mode5
             get
             {
                 return buffer;
+            }
+            set
+            {
+                buffer = value;
             }
         }
 

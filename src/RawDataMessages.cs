@@ -37,7 +37,7 @@ namespace Gdl90
             }
             set
             {
-                Tor = (BitConverter.ToUInt32(value, 0).Endian() >> 8) & 0x00FFFFFF;
+                Tor = BitConverter.ToUInt32(value, 0) & 0x00FFFFFF;     // Least significant byte first
                 UatData = value.SubArray(3, value.Length - 3);
             }
         }
@@ -76,7 +76,7 @@ namespace Gdl90
             }
             set
             {
-                Tor = (BitConverter.ToUInt32(value, 0).Endian() >> 8) & 0x00FFFFFF;
+                Tor = BitConverter.ToUInt32(value, 0) & 0x00FFFFFF;     // Least significant byte first
                 Es1090Data = value.SubArray(3, value.Length - 3);
             }
         }

@@ -23,7 +23,7 @@ namespace Gdl90.pelviVel
         {
             get {
                 List<byte> bytes = new List<byte>();
-                bytes.AddRange(BitConverter.GetBytes(baudRate));
+                bytes.AddRange(BitConverter.GetBytes(baudRate.Endian()));
                 bytes.Add(updateDeviceDepth);
                 return bytes.ToArray();
             }

@@ -29,9 +29,9 @@ namespace Gdl90Sharp.Tests
             Assert.Equal(Id.Mode5_Test, sent.MessageId);
             Assert.Equal(new byte[] { 8, 1, 26, 0x58, 0x01, 18, 30, 15, 5, 7 }, sent.Payload);
 
-            var getConfig = new KIVEmulatorGetConfigMessage(FromDevice(Message.SubId.kivEmulatorGetConfig, 1, 0x02));
-            Assert.False(getConfig.data.kivEmulatorUnavailable);
-            Assert.True(getConfig.data.kivEmulatorDisable);
+            var getConfig = new KIVEmulatorGetConfigMessage(FromDevice(Message.SubId.kivEmulatorGetConfig, 1, 0xA2));
+            Assert.False(getConfig.data.kivEmulatorUnavailable || getConfig.data.kivEmulatorC2XMessageMonitorEnable);
+            Assert.True(getConfig.data.kivEmulatorDisable && getConfig.data.kivEmulatorSimulatePPS && getConfig.data.kivEmulatorX2CMessageMonitorEnable);
 
             var transecGet = new KIVEmulatorTransecGetConfigMessage(FromDevice(Message.SubId.kivEmulatorTransecGetConfig, 1, 26, 0x58, 0x01, 18, 30, 15, 5, 7, 0x34, 0x12, 1, 2, 3, 4));
             KIVEmulatorTransecGetData t = transecGet.data;
@@ -42,6 +42,8 @@ namespace Gdl90Sharp.Tests
             Assert.Equal(new byte[] { 0xAA, 0xBB }, x2c.buffer);
             var c2x = new KIVEmulatorC2XMonitorMessage(FromDevice(Message.SubId.kivEmulatorC2XMonitor, 1, 0xCC));
             Assert.Equal(new byte[] { 0xCC }, c2x.buffer);
+            var passthrough = new KIVEmulatorMode5PassthroughMessage(FromDevice(Message.SubId.kivEmulatorMode5Passthrough, 1, 0xC0, 0xDE));
+            Assert.Equal(new byte[] { 0xC0, 0xDE }, passthrough.buffer);
         }
 
         [Fact]

@@ -155,6 +155,15 @@ namespace Gdl90Sharp.Tests
             Assert.Equal(sent.length, envelope.length);
             Assert.Equal(10, envelope.length);
             Assert.Equal(new byte[] { 0xAA, 0xBB }, new UserDataMessage(new Message(envelope.innerMessagePayload.ToList())).userData);
+            envelope = new EnvelopeMessage(SendLorvoRo(new EnvelopeMessage(userData, true)));
+            Assert.Equal(Message.SubType.USER_DATA, envelope.getEnvelopedSubType());
+            Assert.Equal(Message.LorvoRoNodeType.LORVORO_NODE_SVC_LYR, envelope.getSourceNode());
+
+            // Another payload for the same enveloped message keeps its id
+            sent.innerMessagePayload = new RequestConfigMessage().Payload;
+            envelope = new EnvelopeMessage(SendLorvoRo(sent));
+            Assert.Equal(Id.Lorvoro, envelope.getEnvelopedType());
+            Assert.Equal(new byte[] { 0x02 }, envelope.innerMessagePayload);
         }
 
         [Fact]

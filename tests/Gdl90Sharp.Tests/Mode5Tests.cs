@@ -56,11 +56,14 @@ namespace Gdl90Sharp.Tests
             Assert.Equal(tail ? 0x4B3C2D1Eu : 0u, status.gpsTime_s);
             Assert.Equal(tail ? 1524000 : 0, status.altitude_mm);
 
-            // South and west: latitude and longitude are read back negative
+            // South and west: latitude and longitude are read back negative; altitude 0xFFF is not valid, whatever the speed beside it
             Array.Copy(new byte[] { 0xE7, 0x64, 0x97, 0xD6, 0x7B, 0xF4 }, 0, payload, 2, 6);
+            Array.Copy(new byte[] { 0xF0, 0xFF }, 0, payload, 10, 2);
             status = new Mode5StatusMessage(new Gdl90.Mode5.Message(Receive(Message.Id.Mode5_Transponder_Status, payload))).statusData;
             Assert.Equal(-34.6037, status.latitude_dd, 4);
             Assert.Equal(-58.3816, status.longitude_dd, 4);
+            Assert.False(status.modeCAltitudeValid);
+            Assert.Equal(123u, status.horizontalVeloctiy_kn);
         }
 
         [Fact]
@@ -131,6 +134,22 @@ namespace Gdl90Sharp.Tests
             byte[] payload = Send(config).Payload;
             var back = BitFieldExtensions.CreateBitField<MODE5_CONFIG_DATA.ValidityFlagStruct>(BitConverter.ToUInt32(payload, 21));
             Assert.Equal(flags, back);
+
+            // A caller's own bit field, with an enum property
+            var field = BitFieldExtensions.CreateBitField<EnumBitField>(0b110);
+            Assert.Equal(EnumBitField.Mode.On, field.mode);
+            Assert.True(field.valid);
+            Assert.Equal(0b110u, field.ToUInt32());
+        }
+
+        [BitFieldNumberOfBits(8)]
+        struct EnumBitField : IBitField
+        {
+            public enum Mode : byte { Off, Standby, On }
+            [BitFieldInfo(0, 2)]
+            public Mode mode { get; set; }
+            [BitFieldInfo(2, 1)]
+            public bool valid { get; set; }
         }
 
         [Fact]
@@ -189,6 +208,14 @@ namespace Gdl90Sharp.Tests
             Message sent = Send(message);
             Assert.Equal(id, sent.MessageId);
             Assert.Equal(payload, sent.Payload);
+        }
+
+        [Fact]
+        public void KIVPassthroughIsRead()
+        {
+            var kiv = new Mode5KIVMessage(new Gdl90.Mode5.Message(Receive(Message.Id.Mode5_KIV_Emulator_Passthru, 1, 9, 8, 7)));
+            Assert.Equal(new byte[] { 9, 8, 7 }, kiv.buffer);
+            Assert.Equal(new byte[] { 1, 9, 8, 7 }, kiv.Payload);
         }
 
         [Fact]

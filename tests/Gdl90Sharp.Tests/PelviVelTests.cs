@@ -47,15 +47,19 @@ namespace Gdl90Sharp.Tests
             Assert.Equal("N825V   ", configBack.Callsign);
             Assert.Equal(new byte[] { 50, 7, 3 }, new[] { configBack.StallSpeed, configBack.AircraftLengthWidth, configBack.GpsAntennaOffset });
 
-            var setup = new SetupMessage { SIL = 1, SDA = 2, SniffThreshold = 0x0102, FlightPlanId = "FP42", Com1 = new ComConfig(new byte[] { 7, 8, 9, 0x01, 0x02, 0x03, 0x04 }),
-                Com2 = new ComConfig(new byte[7]), LedState = LedFunction.Status | LedFunction.AircraftAnticollision, InitialFlightPlanId = 0x0506 };
+            // Com2 left unset
+            var setup = new SetupMessage { SIL = 1, SDA = 2, SniffThreshold = 0x0102, DefaultVfrCode = 0x1200, FlightPlanId = "FP42", Com1 = new ComConfig(new byte[] { 7, 8, 9, 0x01, 0x02, 0x03, 0x04 }),
+                LedState = LedFunction.Status | LedFunction.AircraftAnticollision, TmPressureAtitudeTolerance = 0x0708, ProductHardwareId = 0x090A, AntiCollisionNumPulses = 0x0B0C, InitialFlightPlanId = 0x0506 };
             byte[] payload = Sent(setup, Message.Subtype.Setup, 10);
             Assert.Equal(61, payload.Length);
-            Assert.Equal(new byte[] { 1, 2, 0x02, 0x01 }, payload.Take(4));
+            Assert.Equal(new byte[] { 1, 2, 0x01, 0x02 }, payload.Take(4));
             Assert.Equal(Encoding.ASCII.GetBytes("FP42    "), payload.Skip(12).Take(8));
-            Assert.Equal(new byte[] { 7, 8, 9, 0x02, 0x01, 0x04, 0x03 }, payload.Skip(24).Take(7));
+            Assert.Equal(new byte[] { 7, 8, 9, 0x01, 0x02, 0x03, 0x04 }, payload.Skip(24).Take(7));
+            Assert.Equal(new byte[7], payload.Skip(31).Take(7));
             Assert.Equal(0b101, payload[40]);
-            Assert.Equal(new byte[] { 0x06, 0x05 }, payload.Skip(59));
+            Assert.Equal(new byte[] { 0x05, 0x06 }, payload.Skip(59));
+            // a setup read from the device goes back to it unchanged
+            Assert.Equal(payload, Sent(new SetupMessage(FromDevice(Message.Subtype.Setup, 10, payload)), Message.Subtype.Setup, 10));
 
             var report = new ConfigReportMessage(FromDevice(Message.Subtype.ConfigReport, 8, ConfigReportPayload()));
             Assert.Equal(ConfigReportMessage.pelviVelGnssType.FyxNav, report.GnssType);
@@ -72,6 +76,12 @@ namespace Gdl90Sharp.Tests
             Assert.Equal(0xDEADBEEFu, report.DeviceCrc);
             Assert.Equal(900, report.AntiCollisionTimeBetweenPulses);
             Assert.Equal(42, report.InitialFlightPlanId);
+            Assert.Equal(ConfigReportPayload(), Sent(report, Message.Subtype.ConfigReport, 8));
+            // flight plan id and callsign are padded to their eight characters, unset Com ports go out as zeros
+            payload = Sent(new ConfigReportMessage { FlightPlanId = "FP42" }, Message.Subtype.ConfigReport, 8);
+            Assert.Equal(102, payload.Length);
+            Assert.Equal(Encoding.ASCII.GetBytes("FP42    "), payload.Skip(27).Take(8));
+            Assert.Equal(Join(new byte[14], Encoding.ASCII.GetBytes("        ")), payload.Skip(39).Take(22));
 
             var status = new StatusReportMessage(FromDevice(Message.Subtype.StatusReport, 1, Join(new byte[] { 0, 0, 11, 0, 3 }, new byte[27], Encoding.ASCII.GetBytes("FP000042"))));
             Assert.Equal(11, status.GpsSvInUse);
@@ -90,7 +100,7 @@ namespace Gdl90Sharp.Tests
             Assert.Equal(new[] { 0x0102, 3, 0x0405, -20, 30 }, new int[] { provisionBack.hwId, provisionBack.comOneRate, provisionBack.comTwoOutProtocol, provisionBack.baroTrimLow, provisionBack.baroTrimHigh });
 
             var update = new UpdateModeMessage { baudRate = 115200, updateDeviceDepth = 2 };
-            Assert.Equal(new byte[] { 0x00, 0xC2, 0x01, 0x00, 2 }, Sent(update, Message.Subtype.UpdateMode, 2));
+            Assert.Equal(new byte[] { 0x00, 0x01, 0xC2, 0x00, 2 }, Sent(update, Message.Subtype.UpdateMode, 2));
             var updateReport = new UpdateModeMessage(FromDevice(Message.Subtype.UpdateMode, 2, 0x00, 0x01, 0xC2, 0x00, 1));
             Assert.Equal(115200u, updateReport.baudRate);
             Assert.Equal(1, updateReport.updateDeviceDepth);

@@ -41,10 +41,11 @@ namespace Gdl90Sharp.Tests
             Assert.Equal(-1000, geoAltitude.GnssAltitude.Feet, 6);
             Assert.Equal(1, geoAltitude.GVA);
 
-            var uat = new RawUatMessage(Receive(Message.Id.UatRawBasic, 0x12, 0x34, 0x56, 0xAA, 0xBB));
+            // time of reception least significant byte first
+            var uat = new RawUatMessage(Receive(Message.Id.UatRawBasic, 0x56, 0x34, 0x12, 0xAA, 0xBB));
             Assert.Equal(0x123456u, uat.Tor);
             Assert.Equal(new byte[] { 0xAA, 0xBB }, uat.UatData);
-            var es = new Es1090Message(Receive(Message.Id.Es1090Long, 0x00, 0x00, 0x01, 0x8D));
+            var es = new Es1090Message(Receive(Message.Id.Es1090Long, 0x01, 0x00, 0x00, 0x8D));
             Assert.Equal(1u, es.Tor);
             Assert.Equal(new byte[] { 0x8D }, es.Es1090Data);
         }
@@ -76,12 +77,16 @@ namespace Gdl90Sharp.Tests
             if (version >= 3)
                 payload = Join(payload, Encoding.ASCII.GetBytes("PN-0001-A000001PN-0002-B000002"));
 
-            var identification = new IdentificationMessage(Receive(Message.Id.Identification, payload));
-            Assert.Equal(version, identification.ProtocolVersion);
-            Assert.Equal(new ulong[] { 1001, 2002 }, identification.DeviceIds.Select(d => d.SerialNumber));
-            Assert.Equal("v7.2.3", identification.DeviceIds[1].ToString());
-            Assert.Equal(version >= 2 ? 0xBEEFu : 0u, identification.DeviceIds[1].imageCRC);
-            Assert.Equal(version >= 3 ? "PN-0002-B000002" : null, identification.DeviceIds[1].partNumber);
+            Message received = Receive(Message.Id.Identification, payload);
+            // from the message, and from its bytes with the CRC
+            foreach (var identification in new[] { new IdentificationMessage(received), new IdentificationMessage(received.ToArray(), true) })
+            {
+                Assert.Equal(version, identification.ProtocolVersion);
+                Assert.Equal(new ulong[] { 1001, 2002 }, identification.DeviceIds.Select(d => d.SerialNumber));
+                Assert.Equal("v7.2.3", identification.DeviceIds[1].ToString());
+                Assert.Equal(version >= 2 ? 0xBEEFu : 0u, identification.DeviceIds[1].imageCRC);
+                Assert.Equal(version >= 3 ? "PN-0002-B000002" : null, identification.DeviceIds[1].partNumber);
+            }
         }
 
         [Fact]
@@ -187,12 +192,12 @@ namespace Gdl90Sharp.Tests
             };
             Message sent = Send(intent);
             Assert.Equal(Message.Id.SelectedVerticalIntent, sent.MessageId);
-            Assert.Equal(new byte[] { 1, 0xA0, 0x10, 0x27, 0x02, 0x01, 0x54, 0x08, 0xAE }, sent.Payload);
+            Assert.Equal(new byte[] { 1, 0xA0, 0x27, 0x10, 0x01, 0x02, 0x08, 0x54, 0xAE }, sent.Payload);
 
             var track = new TrackTurnHeadingSpeedMessage { rollAngleStatus = true, rollAngle = -2, machStatus = true, mach = 0x0304, inertialVertVelStatus = true, inertialVertVel = 5 };
             sent = Send(track);
             Assert.Equal(Message.Id.TrackTurnHeadingSpeed, sent.MessageId);
-            Assert.Equal(Join(new byte[] { 1, 0x81, 0x40, 0xFE, 0xFF }, new byte[12], new byte[] { 0x04, 0x03, 0, 0, 5, 0 }), sent.Payload);
+            Assert.Equal(Join(new byte[] { 1, 0x81, 0x40, 0xFF, 0xFE }, new byte[12], new byte[] { 0x03, 0x04, 0, 0, 0, 5 }), sent.Payload);
 
             sent = Send(new RawUatMessage(Message.Id.UplinkRaw, 0x123456, new byte[] { 0xAA }));
             Assert.Equal(new byte[] { 0x56, 0x34, 0x12, 0xAA }, sent.Payload);

@@ -34,6 +34,7 @@ namespace Gdl90.LorvoRo
         public EnvelopeMessage(Message message) : base(message) { messageFormatVersion = 1; }
         public EnvelopeMessage(Gdl90.Message msg) : base(msg) { length = (byte)envelopedMessage.Length; }
         public EnvelopeMessage(Gdl90.Message msg, bool envelope)
+            : this(msg, LorvoRoNodeType.LORVORO_NODE_SVC_LYR, LorvoRoNodeType.LORVORO_NODE_REMOTE)
         {
             MessageSubtype = SubType.ROUTE_ENVELOPE;
             messageFormatVersion = 1;
@@ -49,8 +50,8 @@ namespace Gdl90.LorvoRo
             }
             set
             {
-                envelopedMessage = new byte[value.Length];
-                envelopedMessage = value;
+                Array.Resize(ref envelopedMessage, value.Length + 1);     // Keeps the enveloped message's id
+                Array.Copy(value, 0, envelopedMessage, 1, value.Length);
             }
         }
         public EnvelopeMessage(List<byte> list)

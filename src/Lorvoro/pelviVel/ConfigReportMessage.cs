@@ -38,8 +38,8 @@ namespace Gdl90.pelviVel
         public byte ControlSource { get; set; }
         public byte GpsSource { get; set; }
         public byte TrafficSink { get; set; }
-        public ComConfig Com1 { get; set; }
-        public ComConfig Com2 { get; set; }
+        public ComConfig Com1 { get; set; } = new ComConfig(new byte[ComConfig.Length]);
+        public ComConfig Com2 { get; set; } = new ComConfig(new byte[ComConfig.Length]);
         public string ConfiguredCallsign { get; set; }
         public UInt32 ConfiguredIcao { get; set; }
         public UInt64 DeviceUuid { get; set; }
@@ -82,15 +82,15 @@ namespace Gdl90.pelviVel
                 bytes.Add(GnssVersionMajor);
                 bytes.Add(GnssVersionMinor);
                 bytes.Add(GnssVersionBuild);
-                bytes.AddRange(BitConverter.GetBytes(StallSpeed));
+                bytes.AddRange(BitConverter.GetBytes(StallSpeed.Endian()));
                 bytes.Add(AircraftLengthWidth);
                 bytes.Add(GpsAntennaOffset);
                 bytes.Add(SIL);
                 bytes.Add(SDA);
                 bytes.Add(OutputFormat);
                 bytes.Add(TxControl);
-                bytes.AddRange(BitConverter.GetBytes(SniffThreshold));
-                bytes.AddRange(BitConverter.GetBytes(DefaultVfrCode));
+                bytes.AddRange(BitConverter.GetBytes(SniffThreshold.Endian()));
+                bytes.AddRange(BitConverter.GetBytes(DefaultVfrCode.Endian()));
                 bytes.Add(MaxAirspeed);
                 bytes.Add(AdsbInCapability);
                 if (Version == 1)
@@ -98,7 +98,7 @@ namespace Gdl90.pelviVel
 
                 bytes.Add(CsidLogic);
                 bytes.Add(Anonymous);
-                bytes.AddRange(Encoding.ASCII.GetBytes(FlightPlanId).SubArray(0, 8));
+                bytes.AddRange(Encoding.ASCII.GetBytes((FlightPlanId ?? "").PadRight(8, ' ')).SubArray(0, 8));
                 bytes.Add(SetupSource);
                 bytes.Add(ControlSource);
                 bytes.Add(GpsSource);
@@ -107,8 +107,8 @@ namespace Gdl90.pelviVel
                 bytes.AddRange(Com2.ToArray());
                 if (Version == 2)
                     return bytes.ToArray();
-                bytes.AddRange(Encoding.ASCII.GetBytes(ConfiguredCallsign).SubArray(0, 8));
-                bytes.AddRange(BitConverter.GetBytes(ConfiguredIcao).SubArray(0, 3));
+                bytes.AddRange(Encoding.ASCII.GetBytes((ConfiguredCallsign ?? "").PadRight(8, ' ')).SubArray(0, 8));
+                bytes.AddRange(BitConverter.GetBytes(ConfiguredIcao.Endian()).SubArray(1, 3));
                 bytes.AddRange(BitConverter.GetBytes(DeviceUuid));
                 bytes.Add(BaroSource);
                 if (Version == 3)
@@ -122,10 +122,10 @@ namespace Gdl90.pelviVel
                     return bytes.ToArray();
                 bytes.Add(TmFlightPlanIdTimeout);
                 bytes.Add(TmPressureAltitudeTimeout);
-                bytes.AddRange(BitConverter.GetBytes(TmPressureAtitudeTolerance));
+                bytes.AddRange(BitConverter.GetBytes(TmPressureAtitudeTolerance.Endian()));
                 bytes.Add(TmPressureAltitudeEmaWidth);
                 bytes.Add(PressureAltitudeMode);
-                bytes.AddRange(BitConverter.GetBytes(PressureSensorCalibrationOffset));
+                bytes.AddRange(BitConverter.GetBytes(PressureSensorCalibrationOffset.Endian()));
                 bytes.AddRange(BitConverter.GetBytes(DeviceCrc));
                 bytes.AddRange(BitConverter.GetBytes(GnssCrc));
                 if (Version == 6)

@@ -27,8 +27,8 @@ namespace Gdl90.pelviVel
         public byte[] ToArray()
         {
             var b = new List<byte>() { Rate, DataFormat, Physical };
-            b.AddRange(BitConverter.GetBytes(InProtocol));
-            b.AddRange(BitConverter.GetBytes(OutProtocol));
+            b.AddRange(BitConverter.GetBytes(InProtocol.Endian()));
+            b.AddRange(BitConverter.GetBytes(OutProtocol.Endian()));
             return b.ToArray();
         }
     }
@@ -66,8 +66,8 @@ namespace Gdl90.pelviVel
         public byte ControlSource { get; set; }
         public byte GpsSource { get; set; }
         public byte TrafficSink { get; set; }
-        public ComConfig Com1 { get; set; }
-        public ComConfig Com2 { get; set; }
+        public ComConfig Com1 { get; set; } = new ComConfig(new byte[ComConfig.Length]);
+        public ComConfig Com2 { get; set; } = new ComConfig(new byte[ComConfig.Length]);
         // Version 4 message ends
 
         public byte BaroSource { get; set; }
@@ -153,7 +153,7 @@ namespace Gdl90.pelviVel
                 var up = new List<byte>();
                 up.Add(SIL);
                 up.Add(SDA);
-                up.AddRange(BitConverter.GetBytes(SniffThreshold));
+                up.AddRange(BitConverter.GetBytes(SniffThreshold.Endian()));
 
                 if (Version == 1)
                     return up.ToArray();
@@ -164,7 +164,7 @@ namespace Gdl90.pelviVel
                 if (Version == 2)
                     return up.ToArray();
 
-                up.AddRange(BitConverter.GetBytes(DefaultVfrCode));
+                up.AddRange(BitConverter.GetBytes(DefaultVfrCode.Endian()));
                 up.Add(MaxAirspeed);
                 up.Add(AdsbInCapability);
 
@@ -207,7 +207,7 @@ namespace Gdl90.pelviVel
 
                 up.Add(TmFlightPlanIdTimeout);
                 up.Add(TmPressureAltitudeTimeout);
-                up.AddRange(BitConverter.GetBytes(TmPressureAtitudeTolerance));
+                up.AddRange(BitConverter.GetBytes(TmPressureAtitudeTolerance.Endian()));
                 up.Add(TmPressureAltitudeEmaWidth);
                 up.Add(PressureAltitudeMode);
                 up.AddRange(BitConverter.GetBytes(PressureSensorCalibrationOffset));
@@ -215,19 +215,19 @@ namespace Gdl90.pelviVel
                 if (Version == 7)
                     return up.ToArray();
 
-                up.AddRange(BitConverter.GetBytes(ProductHardwareId));
+                up.AddRange(BitConverter.GetBytes(ProductHardwareId.Endian()));
 
                 if (Version == 8)
                     return up.ToArray();
 
-                up.AddRange(BitConverter.GetBytes(AntiCollisionOnPulseWidth));
-                up.AddRange(BitConverter.GetBytes(AntiCollisionTimeBetweenPulses));
-                up.AddRange(BitConverter.GetBytes(AntiCollisionNumPulses));
+                up.AddRange(BitConverter.GetBytes(AntiCollisionOnPulseWidth.Endian()));
+                up.AddRange(BitConverter.GetBytes(AntiCollisionTimeBetweenPulses.Endian()));
+                up.AddRange(BitConverter.GetBytes(AntiCollisionNumPulses.Endian()));
 
                 if (Version == 9)
                     return up.ToArray();
 
-                up.AddRange(BitConverter.GetBytes(InitialFlightPlanId));
+                up.AddRange(BitConverter.GetBytes(InitialFlightPlanId.Endian()));
 
                 return up.ToArray();
             }

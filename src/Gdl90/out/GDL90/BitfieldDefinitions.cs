@@ -150,7 +150,8 @@ namespace Gdl90.Bitfields
                     ulong bitMask = (ulong)Math.Pow(2, bitFieldAttrib.Length) - 1;
 
                     // get the correctly masked and shifted value for the current property
-                    Object propertyValue = Convert.ChangeType((value >> bitFieldAttrib.Offset) & bitMask, prop.PropertyType);
+                    ulong maskedValue = (value >> bitFieldAttrib.Offset) & bitMask;
+                    Object propertyValue = prop.PropertyType.IsEnum ? Enum.ToObject(prop.PropertyType, maskedValue) : Convert.ChangeType(maskedValue, prop.PropertyType);
 
                     // transfer the determined value to the current property
                     prop.SetValue(result, propertyValue);

@@ -57,9 +57,9 @@ namespace Gdl90
                 if (fmsSelectedAltStatus) b |= 0x40; // FMS Selected Altitude is in use.
                 if (baroPressureSettingStatus) b |= 0x20; // Barometric Pressure Setting is in use.
                 l.Add(b);
-                l.AddRange(BitConverter.GetBytes(mcpFcuSelectedAlt));
-                l.AddRange(BitConverter.GetBytes(fmsSelectedAlt));
-                l.AddRange(BitConverter.GetBytes(baroPressureSetting));
+                l.AddRange(BitConverter.GetBytes(mcpFcuSelectedAlt.Endian()));
+                l.AddRange(BitConverter.GetBytes(fmsSelectedAlt.Endian()));
+                l.AddRange(BitConverter.GetBytes(baroPressureSetting.Endian()));
 
                 // Status Field 2
                 b = 0;

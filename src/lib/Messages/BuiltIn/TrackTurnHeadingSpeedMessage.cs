@@ -73,16 +73,16 @@ namespace Gdl90
                 if (inertialVertVelStatus) b |= 0x40;
                 l.Add(b);
 
-                l.AddRange(BitConverter.GetBytes(rollAngle));
-                l.AddRange(BitConverter.GetBytes(trueTrackAngle));
-                l.AddRange(BitConverter.GetBytes(groundSpeed));
-                l.AddRange(BitConverter.GetBytes(trackAngleRate));
-                l.AddRange(BitConverter.GetBytes(trueAirspeed));
-                l.AddRange(BitConverter.GetBytes(magneticHeading));
-                l.AddRange(BitConverter.GetBytes(indicatedAirspeed));
-                l.AddRange(BitConverter.GetBytes(mach));
-                l.AddRange(BitConverter.GetBytes(baroAltRate));
-                l.AddRange(BitConverter.GetBytes(inertialVertVel));
+                l.AddRange(BitConverter.GetBytes(rollAngle.Endian()));
+                l.AddRange(BitConverter.GetBytes(trueTrackAngle.Endian()));
+                l.AddRange(BitConverter.GetBytes(groundSpeed.Endian()));
+                l.AddRange(BitConverter.GetBytes(trackAngleRate.Endian()));
+                l.AddRange(BitConverter.GetBytes(trueAirspeed.Endian()));
+                l.AddRange(BitConverter.GetBytes(magneticHeading.Endian()));
+                l.AddRange(BitConverter.GetBytes(indicatedAirspeed.Endian()));
+                l.AddRange(BitConverter.GetBytes(mach.Endian()));
+                l.AddRange(BitConverter.GetBytes(baroAltRate.Endian()));
+                l.AddRange(BitConverter.GetBytes(inertialVertVel.Endian()));
                 
 
                 return l.ToArray();

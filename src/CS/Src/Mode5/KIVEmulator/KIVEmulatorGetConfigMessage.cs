@@ -29,6 +29,9 @@ namespace Gdl90.KIVEmulator
                 {
                     data.kivEmulatorUnavailable = ((value[index] & 1) > 0);
                     data.kivEmulatorDisable = ((value[index] & 2) > 0);
+                    data.kivEmulatorSimulatePPS = ((value[index] & 32) > 0);
+                    data.kivEmulatorC2XMessageMonitorEnable = ((value[index] & 64) > 0);
+                    data.kivEmulatorX2CMessageMonitorEnable = ((value[index] & 128) > 0);
                     ++index;
                 }
             }

@@ -27,6 +27,10 @@ namespace Gdl90.KIVEmulator
             {
                 return buffer;
             }
+            set
+            {
+                buffer = value;
+            }
         }
     }
 }
