@@ -10,6 +10,7 @@ namespace Gdl90
     {
         SerialPort serialPort;
         CancellationTokenSource cancelSource;
+        readonly object portLock = new object();     // The cancel callback and the receive loop both close the port
         bool debugEnable;
         public override bool Active
         {
@@ -53,7 +54,7 @@ namespace Gdl90
             var serialBuffer = new byte[64];
             try
             {
-                token.Register(() => serialPort?.Close());      // Closes serialport on cancel, interrupting read callback
+                token.Register(() => { lock (portLock) serialPort?.Close(); });      // Closes serialport on cancel, interrupting read callback
 
                 while (!token.IsCancellationRequested)
                 {
@@ -68,8 +69,11 @@ namespace Gdl90
             {
                 OnError(new ErrorEventArgs(e));
             }
-            serialPort?.Close();
-            serialPort?.Dispose();
+            lock (portLock)
+            {
+                serialPort?.Close();
+                serialPort?.Dispose();
+            }
         }
     }
 }
