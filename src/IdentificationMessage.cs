@@ -72,12 +72,12 @@ namespace Gdl90
                 ProtocolVersion = value[i++];
                 if (ProtocolVersion >= 1)
                 {
-                    var id13 = new DeviceId(value.SubArray(1, DeviceId.Length));
+                    var primaryId = new DeviceId(value.SubArray(1, DeviceId.Length));
                     i += DeviceId.Length;
-                    var id702 = new DeviceId(value.SubArray(1 + DeviceId.Length, DeviceId.Length));
+                    var secondaryId = new DeviceId(value.SubArray(1 + DeviceId.Length, DeviceId.Length));
                     i += DeviceId.Length;
-                    DeviceIds.Add(id13);
-                    DeviceIds.Add(id702);
+                    DeviceIds.Add(primaryId);
+                    DeviceIds.Add(secondaryId);
                     if(ProtocolVersion >= 2)
                     {
                         DeviceIds[0].FwId = value[i++];

@@ -237,13 +237,13 @@ namespace Gdl90.LorvoRo
             }
             set
             {
-                int testIndex = 0;
+                int index = 0;
                 int bufLen = value.Length;
-                messageFormatVersion = value[testIndex++];
-                srcAndDest = value[testIndex++];
-                length = value[testIndex++];
-                envelopedMessage = new byte[(bufLen - testIndex)];
-                Array.Copy(value, testIndex, this.envelopedMessage, 0, bufLen - testIndex);
+                messageFormatVersion = value[index++];
+                srcAndDest = value[index++];
+                length = value[index++];
+                envelopedMessage = new byte[(bufLen - index)];
+                Array.Copy(value, index, this.envelopedMessage, 0, bufLen - index);
             }
         }
 
