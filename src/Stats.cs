@@ -29,13 +29,13 @@ namespace Gdl90
 
         internal void Increment(Message message)
         {
-            Enum key = (Enum)message.MessageId;
+            Enum key = message.MessageId;
             this[key]++;
 
             if (message.MessageId == Message.Id.pelviVel)
             {
                 var um = new pelviVel.Message(message);
-                key = (Enum)um.MessageSubtype;
+                key = um.MessageSubtype;
                 this[key]++;
             }
         }

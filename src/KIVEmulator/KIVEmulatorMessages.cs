@@ -44,8 +44,8 @@ namespace Gdl90.KIVEmulator
 
                 list.Add((byte)(data.fixedCVI & 0xFF));
                 list.Add((byte)(data.fixedCVI >> 8));
-                list.Add((byte)(data.pgResponseDelay_us));
-                list.Add((byte)(data.idDataResponseDelay_us));
+                list.Add(data.pgResponseDelay_us);
+                list.Add(data.idDataResponseDelay_us);
 
                 return list.ToArray();
             }

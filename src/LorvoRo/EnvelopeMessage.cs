@@ -25,10 +25,9 @@ namespace Gdl90.LorvoRo
             MessageSubtype = SubType.ROUTE_ENVELOPE;
             messageFormatVersion = 1;
             SetSourceAndDestination(source, destination);
-            byte[] temp = msg.ToArray();
             length = (byte)(msg.Payload.Length + 1);
             envelopedMessage = new byte[(msg.Payload.Length + 1)];
-            Array.Copy(temp, envelopedMessage, envelopedMessage.Length);
+            Array.Copy(msg.ToArray(), envelopedMessage, envelopedMessage.Length);
         }
 
         public EnvelopeMessage(Message message) : base(message) { messageFormatVersion = 1; }
@@ -266,7 +265,7 @@ namespace Gdl90.LorvoRo
 
         public LorvoRoNodeType getSourceNode()
         {
-            return (LorvoRoNodeType)(byte)((this.srcAndDest & 240) >> 4);
+            return (LorvoRoNodeType)((this.srcAndDest & 240) >> 4);
         }
 
     }

@@ -74,7 +74,7 @@ namespace Gdl90.LorvoRo
             get
             {
                 List<byte> payload = new List<byte>();
-                payload.Add((byte)messageFormatVersion);
+                payload.Add(messageFormatVersion);
                 return payload.ToArray();
             }
             set
@@ -108,7 +108,7 @@ namespace Gdl90.LorvoRo
                 payload.AddRange(localNodeId);
                 payload.AddRange(remoteNodeId);
                 payload.Add(featureFlags);
-                payload.AddRange(BitConverter.GetBytes((ushort)transmitQueueAgeOut));
+                payload.AddRange(BitConverter.GetBytes(transmitQueueAgeOut));
 
                 return payload.ToArray();
             }
@@ -160,7 +160,7 @@ namespace Gdl90.LorvoRo
             get
             {
                 List<byte> payload = new List<byte>();
-                payload.Add((byte)messageFormatVersion);
+                payload.Add(messageFormatVersion);
                 return payload.ToArray();
             }
             set
@@ -246,7 +246,7 @@ namespace Gdl90.LorvoRo
             }
             set
             {
-                tableID = (HopTableType)(byte)(value[0] & 0x3);
+                tableID = (HopTableType)(value[0] & 0x3);
             }
         }
 
@@ -290,7 +290,7 @@ namespace Gdl90.LorvoRo
             }
             set
             {
-                tableID = (HopTableType)(byte)(value[0] & 0x3);
+                tableID = (HopTableType)(value[0] & 0x3);
 
                 int i = 1;
                 int j = 0;

@@ -84,7 +84,7 @@ namespace Gdl90.LorvoRo
                     }
                     if (entry.rxEnable)
                     {
-                        val |= (byte)1;
+                        val |= 1;
                     }
                     list.Add(val);
                 }
@@ -154,8 +154,7 @@ namespace Gdl90.LorvoRo
             get
             {
                 List<byte> list = new List<byte>();
-                byte val = messageFormatVersion;
-                list.Add(val);
+                list.Add(messageFormatVersion);
                 return list.ToArray();
             }
             set

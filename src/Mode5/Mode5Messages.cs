@@ -44,9 +44,8 @@ namespace Gdl90.Mode5
             }
             set
             {
-                var data = value;
-                Version = data[0];
-                mode5Payload = data.SubArray(1, data.Length - 1);
+                Version = value[0];
+                mode5Payload = value.SubArray(1, value.Length - 1);
             }
         }
     }
@@ -461,7 +460,7 @@ namespace Gdl90.Mode5
 
                     if (value.Length >= (x + 4))
                     {
-                        statusData.altitude_mm = (int)BitConverter.ToInt32(value, x);
+                        statusData.altitude_mm = BitConverter.ToInt32(value, x);
                     }
                 }
             }

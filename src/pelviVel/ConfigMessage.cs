@@ -13,7 +13,7 @@ namespace Gdl90.pelviVel
         {
             get
             {
-                return (byte)1;
+                return 1;
             }
         }
 
@@ -31,7 +31,7 @@ namespace Gdl90.pelviVel
             Callsign = "";          // To avoid a potential exception springing from an null array when later trying to pad it.
         }
 
-        public ConfigMessage(Message message) : base((Gdl90.Message)message)
+        public ConfigMessage(Message message) : base(message)
         {
         }
 

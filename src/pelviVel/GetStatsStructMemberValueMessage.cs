@@ -29,32 +29,32 @@ namespace Gdl90.pelviVel
                 {
                     if (type == typeof(byte))
                     {
-                        stats[i].value.Add((long)values[j]);
+                        stats[i].value.Add(values[j]);
                         j++;
                     }
                     else if (type == typeof(sbyte))
                     {
-                        stats[i].value.Add((long)(sbyte)values[j]);
+                        stats[i].value.Add((sbyte)values[j]);
                         j++;
                     }
                     else if (type == typeof(ushort))
                     {
-                        stats[i].value.Add((long)(ushort)(values[j] | (values[j + 1] << 8)));
+                        stats[i].value.Add((ushort)(values[j] | (values[j + 1] << 8)));
                         j += 2;
                     }
                     else if (type == typeof(short))
                     {
-                        stats[i].value.Add((long)(short)(values[j] | (values[j + 1] << 8)));
+                        stats[i].value.Add((short)(values[j] | (values[j + 1] << 8)));
                         j += 2;
                     }
                     else if (type == typeof(uint))
                     {
-                        stats[i].value.Add((long)(uint)(values[j] | (values[j + 1] << 8) | (values[j + 2] << 16) | (values[j + 3] << 24)));
+                        stats[i].value.Add((uint)(values[j] | (values[j + 1] << 8) | (values[j + 2] << 16) | (values[j + 3] << 24)));
                         j += 4;
                     }
                     else if (type == typeof(int))
                     {
-                        stats[i].value.Add((long)(values[j] | (values[j + 1] << 8) | (values[j + 2] << 16) | (values[j + 3] << 24)));
+                        stats[i].value.Add(values[j] | (values[j + 1] << 8) | (values[j + 2] << 16) | (values[j + 3] << 24));
                         j += 4;
                     }
                     else

@@ -104,7 +104,7 @@ namespace Gdl90.pelviVel
             Version = MessageVersion;
         }
 
-        public SetupMessage(Message message) : base((Gdl90.Message)message)
+        public SetupMessage(Message message) : base(message)
         {
         }
 
