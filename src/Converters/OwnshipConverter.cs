@@ -32,12 +32,12 @@ namespace Gdl90.Converters
                 Longitude = DecodeCoordinateDo282(ownship.Longitude);
             }
 
-            if (ownship.Altitude != 0xFFF)
+            if (ownship.Altitude != OwnshipReportMessage.AltitudeInvalid)
             {
                 BaroAltitude = Length.FromFeet(ownship.Altitude * 25.0 - 1000);
             }
 
-            if (ownship.HorizontalVelocity != 0xFFF)
+            if (ownship.HorizontalVelocity != OwnshipReportMessage.HorizontalVelocityInvalid)
             {
                 HorizontalVelocity = Speed.FromKnots(ownship.HorizontalVelocity);
                 Heading = Angle.FromDegrees(ownship.Heading * 360.0 / 256.0);

@@ -54,7 +54,7 @@ namespace Gdl90.KIVEmulator
             {
                 MessageSubId = (SubId)value[0];
                 Version = value[1];
-                kivEmulatorPayload = value.SubArray(2, value.Length - 2);
+                kivEmulatorPayload = value.SubArray(kivEmulatorPayloadOverheadLength, value.Length - kivEmulatorPayloadOverheadLength);
             }
 
         }

@@ -81,7 +81,7 @@ namespace Gdl90.pelviVel
                 Signature = value[0];
                 MessageSubtype = (Subtype)value[1];
                 Version = value[2];
-                pelviVelPayload = value.SubArray(3, value.Length - 3);
+                pelviVelPayload = value.SubArray(HeaderLength, value.Length - HeaderLength);
             }
         }
     }
