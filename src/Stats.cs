@@ -34,8 +34,8 @@ namespace Gdl90
 
             if (message.MessageId == Message.Id.pelviVel)
             {
-                var um = new pelviVel.Message(message);
-                key = um.MessageSubtype;
+                var pelviVelMessage = new pelviVel.Message(message);
+                key = pelviVelMessage.MessageSubtype;
                 this[key]++;
             }
         }

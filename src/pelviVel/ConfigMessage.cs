@@ -39,15 +39,15 @@ namespace Gdl90.pelviVel
         {
             get
             {
-                var up = new List<byte>();
-                up.AddRange(BitConverter.GetBytes(IcaoAddress.Endian()).SubArray(1,3));    // Extract 3 LSBs
-                up.Add(EmitterCategory);
+                var payload = new List<byte>();
+                payload.AddRange(BitConverter.GetBytes(IcaoAddress.Endian()).SubArray(1,3));    // Extract 3 LSBs
+                payload.Add(EmitterCategory);
                 Callsign = Callsign.PadRight(8, ' ');       // Restrict the callsign to the first 8 chars, pad it out as required.
-                up.AddRange(Encoding.ASCII.GetBytes(Callsign).SubArray(0, 8));
-                up.Add(StallSpeed);
-                up.Add(AircraftLengthWidth);
-                up.Add(GpsAntennaOffset);
-                return up.ToArray();
+                payload.AddRange(Encoding.ASCII.GetBytes(Callsign).SubArray(0, 8));
+                payload.Add(StallSpeed);
+                payload.Add(AircraftLengthWidth);
+                payload.Add(GpsAntennaOffset);
+                return payload.ToArray();
             }
 
             set

@@ -150,86 +150,86 @@ namespace Gdl90.pelviVel
         {
             get
             {
-                var up = new List<byte>();
-                up.Add(SIL);
-                up.Add(SDA);
-                up.AddRange(BitConverter.GetBytes(SniffThreshold.Endian()));
+                var payload = new List<byte>();
+                payload.Add(SIL);
+                payload.Add(SDA);
+                payload.AddRange(BitConverter.GetBytes(SniffThreshold.Endian()));
 
                 if (Version == 1)
-                    return up.ToArray();
+                    return payload.ToArray();
 
-                up.Add(OutputFormat);
-                up.Add(TxControl);
+                payload.Add(OutputFormat);
+                payload.Add(TxControl);
 
                 if (Version == 2)
-                    return up.ToArray();
+                    return payload.ToArray();
 
-                up.AddRange(BitConverter.GetBytes(DefaultVfrCode.Endian()));
-                up.Add(MaxAirspeed);
-                up.Add(AdsbInCapability);
+                payload.AddRange(BitConverter.GetBytes(DefaultVfrCode.Endian()));
+                payload.Add(MaxAirspeed);
+                payload.Add(AdsbInCapability);
 
                 if (Version == 3)
-                    return up.ToArray();
+                    return payload.ToArray();
 
-                up.Add(CsidLogic);
-                up.Add(Anonymous);
+                payload.Add(CsidLogic);
+                payload.Add(Anonymous);
 
                 if (FlightPlanId != null)
                 {
                     FlightPlanId = FlightPlanId.PadRight(8, ' ');   // Restrict the callsign to the first 8 chars, pad it out as required.
-                    up.AddRange(Encoding.ASCII.GetBytes(FlightPlanId).SubArray(0, 8));
+                    payload.AddRange(Encoding.ASCII.GetBytes(FlightPlanId).SubArray(0, 8));
                 }
                 else
                 {
-                    up.AddRange(new byte[] { 0xFF, 0xFF, 0xFF, 0xFF, 0xFF, 0xFF, 0xFF, 0xFF });
+                    payload.AddRange(new byte[] { 0xFF, 0xFF, 0xFF, 0xFF, 0xFF, 0xFF, 0xFF, 0xFF });
                 }
 
-                up.Add(SetupSource);
-                up.Add(ControlSource);
-                up.Add(GpsSource);
-                up.Add(TrafficSink);
-                up.AddRange(Com1.ToArray());
-                up.AddRange(Com2.ToArray());
+                payload.Add(SetupSource);
+                payload.Add(ControlSource);
+                payload.Add(GpsSource);
+                payload.Add(TrafficSink);
+                payload.AddRange(Com1.ToArray());
+                payload.AddRange(Com2.ToArray());
 
                 if (Version == 4)
-                    return up.ToArray();
+                    return payload.ToArray();
 
-                up.Add(BaroSource);
+                payload.Add(BaroSource);
 
                 if (Version == 5)
-                    return up.ToArray();
+                    return payload.ToArray();
 
-                up.Add((byte)LedCapability);
-                up.Add((byte)LedState);
+                payload.Add((byte)LedCapability);
+                payload.Add((byte)LedState);
 
                 if (Version == 6)
-                    return up.ToArray();
+                    return payload.ToArray();
 
-                up.Add(TmFlightPlanIdTimeout);
-                up.Add(TmPressureAltitudeTimeout);
-                up.AddRange(BitConverter.GetBytes(TmPressureAtitudeTolerance.Endian()));
-                up.Add(TmPressureAltitudeEmaWidth);
-                up.Add(PressureAltitudeMode);
-                up.AddRange(BitConverter.GetBytes(PressureSensorCalibrationOffset));
+                payload.Add(TmFlightPlanIdTimeout);
+                payload.Add(TmPressureAltitudeTimeout);
+                payload.AddRange(BitConverter.GetBytes(TmPressureAtitudeTolerance.Endian()));
+                payload.Add(TmPressureAltitudeEmaWidth);
+                payload.Add(PressureAltitudeMode);
+                payload.AddRange(BitConverter.GetBytes(PressureSensorCalibrationOffset));
 
                 if (Version == 7)
-                    return up.ToArray();
+                    return payload.ToArray();
 
-                up.AddRange(BitConverter.GetBytes(ProductHardwareId.Endian()));
+                payload.AddRange(BitConverter.GetBytes(ProductHardwareId.Endian()));
 
                 if (Version == 8)
-                    return up.ToArray();
+                    return payload.ToArray();
 
-                up.AddRange(BitConverter.GetBytes(AntiCollisionOnPulseWidth.Endian()));
-                up.AddRange(BitConverter.GetBytes(AntiCollisionTimeBetweenPulses.Endian()));
-                up.AddRange(BitConverter.GetBytes(AntiCollisionNumPulses.Endian()));
+                payload.AddRange(BitConverter.GetBytes(AntiCollisionOnPulseWidth.Endian()));
+                payload.AddRange(BitConverter.GetBytes(AntiCollisionTimeBetweenPulses.Endian()));
+                payload.AddRange(BitConverter.GetBytes(AntiCollisionNumPulses.Endian()));
 
                 if (Version == 9)
-                    return up.ToArray();
+                    return payload.ToArray();
 
-                up.AddRange(BitConverter.GetBytes(InitialFlightPlanId.Endian()));
+                payload.AddRange(BitConverter.GetBytes(InitialFlightPlanId.Endian()));
 
-                return up.ToArray();
+                return payload.ToArray();
             }
 
             set
